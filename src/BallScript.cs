@@ -122,7 +122,7 @@ public class BallScript : MonoBehaviour
 						
                     if (touchPos != Vector2.zero)
                     {
-                        Vector2 touchPos_ = Camera.main.ScreenToWorldPoint(new Vector2(touch.position.x, touch.position.y));
+                        touchPos_ = Camera.main.ScreenToWorldPoint(new Vector2(touch.position.x, touch.position.y));
                         yaccel = touchPos_.y - touchPos.y;
                         xaccel = touchPos_.x - touchPos.x;
                         
