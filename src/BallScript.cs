@@ -81,6 +81,7 @@ public class BallScript : MonoBehaviour
                 if (hit.transform != null && hit.transform.gameObject.name == this.gameObject.name)
                 {
                         touchOnBall = true;
+                        touchPos = touchPos_;
                         StartCoroutine("BallSquish2");
                         randomizer.Randomize();
                         xaccel = 0;

@@ -91,11 +91,17 @@ public class GameTests : System.IDisposable
         Touch(TouchPhase.Began, 240, 400);
         Assert.Equal(0, ball.yaccel);
         Assert.Equal("a", ball.GetComponent<AudioSource>().clip.name);
-        Touch(TouchPhase.Moved, 240, 416);
-        Assert.Equal(5.2f, ball.transform.position.y, 4);
-        // The recorded 0.2 step beats the last, empty one.
-        Touch(TouchPhase.Moved, 240, 432);
-        Touch(TouchPhase.Ended, 240, 432);
+        // A slow drag, steps under 0.1: the last step times dragPower.
+        Touch(TouchPhase.Moved, 246, 400);
+        Touch(TouchPhase.Moved, 252, 400);
+        Assert.Equal(-1.05f, ball.transform.position.x, 4);
+        Touch(TouchPhase.Ended, 260, 400);
+        Assert.True(ball.xaccel > 2.9f && ball.yaccel == 0);
+        // A quick flick: the recorded 0.2 step beats the last, empty one.
+        Touch(TouchPhase.Began, 252, 400);
+        Touch(TouchPhase.Moved, 252, 416);
+        Touch(TouchPhase.Moved, 252, 432);
+        Touch(TouchPhase.Ended, 252, 432);
         Assert.Equal(6 - ball.friction, ball.yaccel, 3);
         // A touch off the ball changes nothing.
         Touch(TouchPhase.Began, 40, 40);
