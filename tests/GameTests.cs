@@ -19,7 +19,11 @@ public class GameTests : System.IDisposable
         System.Console.SetOut(output);
     }
 
-    public void Dispose() => Engine.Unload();
+    public void Dispose()
+    {
+        Engine.Unload();
+        File.Delete(PlayerPrefs.FilePath);
+    }
 
     static GameObject Make(string name, float x = 0, float y = 0)
     {
