@@ -191,14 +191,14 @@ public class BallScript : MonoBehaviour
 	}
     
     /// <summary>
-    /// Grows the scale to 0.5, then shrinks it back to exactly 0.4, one change1 step per frame.
+    /// Grows the scale to 0.5, then shrinks it back to exactly 0.4, one EaseOutQuad step per frame.
     /// </summary>
     IEnumerator BallSquish2()
     {
         int t = 0;
         while(.5f > transform.localScale.x)
         {
-            float val = change1(t , transform.localScale.x, 0.1f, 20f);
+            float val = EaseOutQuad(t , transform.localScale.x, 0.1f, 20f);
             transform.localScale = new Vector2(val, val);
             t++;
             yield return null;
@@ -207,7 +207,7 @@ public class BallScript : MonoBehaviour
         t = 0;
         while(transform.localScale.x > .4f)
         {
-            float val = change1(t , transform.localScale.x, -0.1f, 20f);
+            float val = EaseOutQuad(t , transform.localScale.x, -0.1f, 20f);
             transform.localScale = new Vector2(val, val);
             t++;
             yield return null;
@@ -217,9 +217,9 @@ public class BallScript : MonoBehaviour
     
     IEnumerator TimeLapse()
     {
-        // change1(1, s, 0.1, 1) returns s + 0.1, so time speeds up, e.g. 1 to 1.1, for 0.01 scaled
-        // seconds and then goes back to 1.
-        float val = change1(1f, Time.timeScale, 0.1f, 1f);
+        // EaseOutQuad(1, s, 0.1, 1) returns s + 0.1, so time speeds up, e.g. 1 to 1.1, for 0.01
+        // scaled seconds and then goes back to 1.
+        float val = EaseOutQuad(1f, Time.timeScale, 0.1f, 1f);
         if(val < 1.2f)
         {
             Time.timeScale = val;
@@ -231,13 +231,13 @@ public class BallScript : MonoBehaviour
     /// <summary>
     /// Quadratic ease-out with start b, change c and duration d; at t = d it returns b + c.
     /// </summary>
-    float change1(float t, float b, float c, float d)
+    float EaseOutQuad(float t, float b, float c, float d)
     {
         t /= d;
         return -c * (t) * (t - 2) + b;
     }
     
-    float change2(float t, float b, float c, float d)
+    float EaseInQuad(float t, float b, float c, float d)
     {
         t /= d;
         return c * (t) * (t) + b;
