@@ -20,7 +20,7 @@ public class DoupleTapDetecter : MonoBehaviour
             if (touch.phase == TouchPhase.Ended && touchDuration < 0.2f)
             {
                 Vector3 pos = Camera.main.ScreenToWorldPoint(touch.position);
-                GameObject ripple = Instantiate (Ripple, new Vector3(pos.x, pos.y, -1f), transform.rotation) as GameObject;
+                GameObject ripple = Instantiate (Ripple, new Vector3(pos.x, pos.y, -1f), transform.rotation);
                 Destroy(ripple, 3f);
                 // Each short tap starts a check 0.4 s later; a ball spawns only if the stored
                 // touch then has tapCount 2.
@@ -38,7 +38,7 @@ public class DoupleTapDetecter : MonoBehaviour
 		yield return new WaitForSeconds(0.4f);
 		if (touch.tapCount == 2) {
             StopCoroutine("singleOrDouble");
-                GameObject obj = Instantiate(ball) as GameObject;
+                GameObject obj = Instantiate(ball);
                 obj.transform.position = Camera.main.ScreenToWorldPoint(touch.position);
                 // ScreenToWorldPoint keeps the camera's z, so z is reset to 0 to put the ball in
                 // the play plane.
